@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using odct.Counters;
+namespace odct.Clusters
+{
+	public class ClusterMetaFile
+	{
+		private string filepath;
+		public string metaXml { get; private set; }
+
+		/// <summary>
+		/// Any other major version reads the XML from a ".meta" file beside the given path.
+		/// </summary>
+		public ClusterMetaFile (string ccmaFilePath, string MajorVersion)
+		{
+			if (MajorVersion.Equals ("8.1"))
+			{
+				// ONTAP 8.1 meta data is inside compressed ccma file.
+				filepath = ccmaFilePath;
+				FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read);
+				GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress);
+				string tempString = Path.GetTempFileName();
+				// GetTempFileName has already created the file, so FileMode.Open succeeds; the
+				// temp file is deleted after parsing.
+				FileStream uncompressed = new FileStream(tempString, FileMode.Open, FileAccess.Write);
+				byte[] buffer = new byte[4096];
+				int n;
+				while((n = gzip.Read(buffer, 0, buffer.Length)) > 0) {
+				      uncompressed.Write(buffer, 0, n);
+				}
+				// The streams are disposed only on the normal path; an exception in the copy loop
+				// leaves them and the temp file behind.
+				fs.Dispose();
+				uncompressed.Dispose();
+				gzip.Dispose();
+				metaXml = ArchiveParser.getArchiveXmlAsString (tempString);
+				File.Delete (tempString);
+			} else 
+			{ // Other versions keep the meta data in a separate .meta file.
+				filepath = ccmaFilePath + ".meta";
+				metaXml = ArchiveParser.getArchiveXmlAsString (filepath);
+			}
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using NetApp.Manage;
+using odct.FilerConfig;
+
+namespace odct.Clusters
+{
+    /// <summary>
+    /// Saves the options list, titled per node.
+    /// </summary>
+    public class ClusterNodeOptionsListInfo : Section
+    {
+        public const string ZapiCommand = "options-list-info";
+        private ClusterNode thisClusterNode;
+        
+        public ClusterNodeOptionsListInfo(ClusterNode cn, Credentials c, Messenger m) : base(c, m)
+		{
+		    thisClusterNode = cn;
+			FinishConstructor();
+		}
+        /// <summary>
+        /// The built zapiCommand is not used; the request is plain options-list-info with no node
+        /// argument.
+        /// </summary>
+        protected override NaElement Process(string specificZapiCommand = null)
+        {
+            // Overrides Section.Process
+            string zapiCommand = String.Format("{0}-{1}", thisClusterNode.nodeName, ZapiCommand);
+            NaElement api = new NaElement(ZapiCommand);
+            return SafeInvokeElement(api);
+        }
+        public override String GetZapiCommandString()
+        {
+			// Overrides FilerConfig.Section.GetZapiCommandString()
+            return String.Format("{0}-{1}", ZapiCommand, thisClusterNode.nodeName);
+        }
+    }
+}

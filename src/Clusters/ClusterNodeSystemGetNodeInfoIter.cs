@@ -1,0 +1,44 @@
+using System;
+// ODCT
+using odct.FilerConfig;
+
+namespace odct.Clusters
+{
+    /// <summary>
+    /// Gets node information, with the query keyed on this node's name.
+    /// </summary>
+    public class ClusterNodeSystemGetNodeInfoIter : Section
+	{
+	    public const string ZapiCommand = "system-get-node-info-iter";
+	    private ClusterNode cn;
+
+		public ClusterNodeSystemGetNodeInfoIter(Credentials c, Messenger m, ClusterNode clusterNode) : base(c, m)
+		{
+			cn = clusterNode;
+			FinishConstructor();
+		}
+		public override String GetZapiCommandString()
+		{
+			// Overrides FilerConfig.Section.GetZapiCommandString()
+		    return String.Format("{0}-{1}", ZapiCommand, cn.nodeName);
+		}
+        protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
+        {
+            // Overrides Section.Process
+            string zapiCommand = ZapiCommand;
+            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", zapiCommand, cn.nodeName));
+            NetApp.Manage.NaElement naQuery = new NetApp.Manage.NaElement("query");
+            NetApp.Manage.NaElement naInfo = new NetApp.Manage.NaElement("system-get-node-info");
+            NetApp.Manage.NaElement naNetInterfaceInfo = new NetApp.Manage.NaElement("node");
+            // The node name is added as a child with an empty element name under "node".
+            naNetInterfaceInfo.AddNewChild("", cn.nodeName);
+            naInfo.AddChildElement(naNetInterfaceInfo);
+            naQuery.AddChildElement(naInfo);
+            NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);
+			api.AddChildElement(naQuery);
+            // Only the first 1000 records are returned; no next-tag is followed.
+            api.AddNewChild("max-records", "1000");
+            return SafeInvokeElement(api);
+        }
+	}
+}

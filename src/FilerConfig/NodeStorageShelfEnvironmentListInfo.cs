@@ -1,0 +1,41 @@
+using System;
+using NetApp.Manage;
+using odct.Clusters;
+using odct.Counters;
+
+namespace odct.FilerConfig
+{
+    /// <summary>
+    /// Reads shelf environment data for one node, sent with both the node name and its system id.
+    /// </summary>
+    public class NodeStorageShelfEnvironmentListInfo : Section
+	{
+		public const string ZapiCommand = "node-storage-shelf-environment-list-info";
+		private ClusterNode cn;
+
+        // NetApp.Manage.NaElement methods
+		public NodeStorageShelfEnvironmentListInfo(Credentials c, Messenger m, ClusterNode clusterNode) : base(c, m)
+		{
+			cn = clusterNode;
+			FinishConstructor();
+		}
+		public override String GetZapiCommandString()
+		{
+			// Unlike the other sections, the title puts the node name first and the system id
+			// last.
+			return String.Format("{0}-{1}-{2}", cn.nodeName, ZapiCommand, cn.system_id);
+
+		}
+		protected override NaElement Process(string specificZapiCommand = null)
+        {
+            string zapiCommand = ZapiCommand;
+            NaElement api = new NaElement(zapiCommand);
+
+            NaElement arg = new NaElement("args");
+            arg.AddNewChild("node-name", cn.nodeName);
+            arg.AddNewChild("system-host-id", cn.system_id);
+            api.AddChildElement(arg);
+            return SafeInvokeElement(api);
+        }
+	}
+}
