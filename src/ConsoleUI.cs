@@ -2,6 +2,8 @@ using System;
 
 namespace odct
 {
+    public enum messageLevels { debug, info, warning, error }
+
     public class ConsoleUI
         : Messenger
     {

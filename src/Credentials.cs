@@ -69,7 +69,7 @@ namespace odct
         void updateZapiVersion()
         {
             NetApp.Manage.NaElement request = new NetApp.Manage.NaElement("system-get-ontapi-version");
-            NetApp.Manage.NaElement response = naServer.InvokeElem(request);
+            NetApp.Manage.NaElement response = this.naServer.InvokeElem(request);
 
             ontapiMajorVersion = response.GetChildIntValue("major-version", 1);
             ontapiMinorVersion = response.GetChildIntValue("minor-version", 12);

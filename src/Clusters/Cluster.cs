@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 // ODCT
 using NetApp.Manage;
-using odct.BrasanixArrays;
 
 namespace odct.Clusters
 {

@@ -21,6 +21,7 @@ namespace odct.Counters
         {
             clusterNode = cn;
             fileName = filename;
+            Filename = filename;
             messenger = clusterNode.messenger;
 
         }
@@ -30,7 +31,7 @@ namespace odct.Counters
             messenger.sendDebug(string.Format("ClusterNode {0} Cluster81ArchiveFileSource ReadAsBytes started.", clusterNode.nodeName));
             messenger.sendDebug(string.Format("ClusterNode {0} ... filename is {1}", clusterNode.nodeName, fileName));
             // localPath is set only here, so deleteLocalFile must be called after ReadAsBytes.
-            localPath = Path.Combine(clusterNode.getLocalArchiveDirectory(), fileName);
+            localPath = System.IO.Path.Combine(clusterNode.getLocalArchiveDirectory(), fileName);
             spiPath = String.Format("http://{0}/spi/{1}/etc/log/stats/archive/{2}", clusterNode.nodeMgmtIp, clusterNode.nodeName, fileName);
 
             // The file is copied to disk first and then read back whole into memory.

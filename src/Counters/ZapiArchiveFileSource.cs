@@ -24,7 +24,7 @@ namespace odct.Counters
         {
             // When Path is empty, Path.Combine returns Filename unchanged, and that is then used
             // as the filer path.
-            string pathname = Path.Combine(Path, Filename);
+            string pathname = System.IO.Path.Combine(Path, Filename);
             return ReadGZippedArchiveFileAsBytes(pathname);
         }
 

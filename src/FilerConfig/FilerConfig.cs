@@ -269,6 +269,122 @@ namespace odct.FilerConfig
         }
     }
 
+    /// <summary>
+    /// A CLI command through system-cli, titled by ClusterCli's rule, e.g. system-cli-sysconfig-a.
+    /// </summary>
+    public class SystemCli : odct.Clusters.ClusterCli
+    {
+        public SystemCli(string cmd, Credentials c, Messenger m)
+            : base(cmd, c, m)
+        { }
+    }
+
+    public class SimpleZapiCommand : Section
+    {
+        public string Command;
+        public SimpleZapiCommand(string command, Credentials c, Messenger m)
+            : base(c, m)
+        {
+            Command = command;
+            FinishConstructor();
+        }
+        public override string GetZapiCommandString()
+        {
+            return Command;
+        }
+    }
+
+    public class Clock : Section
+    {
+        public DateTime FilerCurrentDateTime { get; private set; }
+        public Clock(Credentials c, Messenger m)
+            : base(c, m)
+        {
+            FinishConstructor();
+            // local-time counts the seconds since 1970-01-01 UTC.
+            FilerCurrentDateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)
+                .AddSeconds(naElement.GetChildLongValue("local-time", 0L));
+        }
+        public override string GetZapiCommandString()
+        {
+            return "clock-get-clock";
+        }
+    }
+
+    public class Status : Section
+    {
+        public bool isHaPartner { get; private set; }
+        public Status(Credentials c, Messenger m)
+            : base(c, m)
+        {
+            // A failed call leaves naElement null, which means no partner.
+            FinishConstructor();
+            isHaPartner = naElement != null && "true".Equals(naElement.GetChildContent("is-enabled"));
+        }
+        public override string GetZapiCommandString()
+        {
+            return "cf-status";
+        }
+    }
+
+    public class PartnerNetResolve : Section
+    {
+        public string PartnerName;
+        public string Address { get; private set; }
+        public PartnerNetResolve(Credentials c, Messenger m, string partnerName)
+            : base(c, m)
+        {
+            PartnerName = partnerName;
+            FinishConstructor();
+        }
+
+        protected override NaElement Process(string specificZapiCommand = null)
+        {
+            NaElement input = new NaElement(GetZapiCommandString());
+            input.AddNewChild("host-name", PartnerName);
+            NaElement output = credentials.naServer.InvokeElem(input);
+            Address = output.GetChildByName("ip-addresses").GetChildContent("ip-address");
+            return output;
+        }
+        public override string GetZapiCommandString()
+        {
+            return "net-resolve";
+        }
+        public override string GetSectionTitle()
+        {
+            return string.Format("{0}-{1}", GetZapiCommandString(),
+                PartnerName);
+        }
+    }
+
+    public class AggregatesGetAggregateOptions : Section
+    {
+        public string AggregateName;
+        public AggregatesGetAggregateOptions(Credentials c, Messenger m, string name)
+            : base(c, m)
+        {
+            AggregateName = name;
+            FinishConstructor();
+        }
+
+        protected override NaElement Process(string specificZapiCommand = null)
+        {
+            NaElement input = new NaElement(GetZapiCommandString());
+            input.AddNewChild("aggregate", AggregateName);
+            NaElement output = credentials.naServer.InvokeElem(input);
+            return output;
+        }
+        public override string GetZapiCommandString()
+        {
+            return "aggr-options-list-info";
+        }
+        public override string GetSectionTitle()
+        {
+            return string.Format("{0}-{1}", GetZapiCommandString(),
+                AggregateName);
+        }
+    }
+
     public class FilerConfigurationFactory
     {
         Credentials credentials;

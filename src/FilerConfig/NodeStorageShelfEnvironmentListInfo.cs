@@ -23,7 +23,7 @@ namespace odct.FilerConfig
 		{
 			// Unlike the other sections, the title puts the node name first and the system id
 			// last.
-			return String.Format("{0}-{1}-{2}", cn.nodeName, ZapiCommand, cn.system_id);
+			return String.Format("{0}-{1}-{2}", cn.nodeName, ZapiCommand, cn.FilerSystemId);
 
 		}
 		protected override NaElement Process(string specificZapiCommand = null)
@@ -33,7 +33,7 @@ namespace odct.FilerConfig
 
             NaElement arg = new NaElement("args");
             arg.AddNewChild("node-name", cn.nodeName);
-            arg.AddNewChild("system-host-id", cn.system_id);
+            arg.AddNewChild("system-host-id", cn.FilerSystemId);
             api.AddChildElement(arg);
             return SafeInvokeElement(api);
         }
