@@ -528,7 +528,7 @@ namespace odct
             CollectionResults cr = kvp.Value;
             // Successful 7-Mode filers are listed from serialsCollected. Here, success yields only
             // the extra duplicate entries, and failure yields one entry with the recorded reason.
-            if (cr.collected)
+            if (cr.configCollected)
             {
                 //Report all duplicate collection requests.
                 for (int i = 1; i < cr.count; i++)

@@ -51,9 +51,7 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to All Host connections failed!
-        ///
-        ///{0}.
+        ///   Looks up a localized string similar to All Host connections failed!.
         /// </summary>
         internal static string ALL_HOST_CONNECTIONS_FAILED_MSG {
             get {
@@ -71,9 +69,9 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A newer ODCT version is present: 
-        ///{0}.
-        ///Please download it from {1}
+        ///   Looks up a localized string similar to A newer {0} version is present: 
+        ///{1}.
+        ///Please download it from {2}
         ///You must have this version to be able to submit your odct-perf.zip.
         /// </summary>
         internal static string BELOW_MIN_VERSION_MESSAGE_TXT {
@@ -131,10 +129,10 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A newer ODCT version is available on the download server!
+        ///   Looks up a localized string similar to A newer {1} version is available on the download server!
         ///
-        ///Installed: {0}
-        ///Available: {1}.
+        ///Available: {0}.
+        ///Please download it from {2}.
         /// </summary>
         internal static string NEW_VERSION_AVAILABLE_MESSAGE_TXT {
             get {
@@ -170,8 +168,8 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This version is expired. 
-        ///Please download the latest version from {0}.
+        ///   Looks up a localized string similar to This version of {0} expired on {1}. 
+        ///Please download the latest version from {2}.
         /// </summary>
         internal static string ODCT_EXPIRED_MESSAGE_TXT {
             get {
@@ -180,7 +178,7 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Version Expired.
+        ///   Looks up a localized string similar to {0} Version Expired.
         /// </summary>
         internal static string ODCT_EXPIRED_TITLE {
             get {
@@ -189,8 +187,8 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to This version expires on {0}. Please download a newer version from 
-        ///{1} before the expiration date.
+        ///   Looks up a localized string similar to This version of {0} expires on {1}. Please download a newer version from 
+        ///{2} before the expiration date.
         /// </summary>
         internal static string ODCT_EXPIRING_SOON_MESSAGE_TXT {
             get {
@@ -199,7 +197,7 @@ namespace odct.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Version will expire Soon!.
+        ///   Looks up a localized string similar to {0} Version will expire Soon!.
         /// </summary>
         internal static string ODCT_EXPIRING_SOON_TITLE {
             get {
@@ -220,7 +218,7 @@ namespace odct.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Some Host Connections Failed!
         ///
-        ///{0}.
+        ///{0} of {1} hosts failed..
         /// </summary>
         internal static string SOME_HOST_CONNECTIONS_FAILED_MSG {
             get {
