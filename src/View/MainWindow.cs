@@ -428,10 +428,10 @@ namespace odct.View
                 BindingList<Credentials> newCredentials =
                     new BindingList<Credentials>(PeformDeepCopy(Credentials));
 
-                var pastedLines = credentialsData.Split(new String[] { "\r\n" },
+                var pastedLines = credentialsData.Split(new String[] { "\r\n", "\n" },
                                                         StringSplitOptions.None);
                 for (int i = 0; i < pastedLines.Length; i++) {
-                    // Only a trailing empty line is skipped, which text ending in "\r\n" produces.
+                    // Only a trailing empty line is skipped, which text ending in a line break produces.
                     // An empty line in the middle of the text still goes to delimiter detection,
                     // and that aborts the paste.
                     if (i == pastedLines.Length - 1 && string.IsNullOrEmpty(pastedLines[i]))

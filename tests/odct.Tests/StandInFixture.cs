@@ -38,6 +38,13 @@ namespace odct.Tests
             Directory.Delete(Folder, true);
         }
 
+        /// <summary>The start of the stand-in's archive written that many hours before this hour.</summary>
+        public static DateTime ArchiveStart(int hoursAgo)
+        {
+            DateTime now = DateTime.UtcNow;
+            return new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0, DateTimeKind.Utc).AddHours(-hoursAgo);
+        }
+
         public static Credentials Host(string server, string password = "stand-in")
         {
             return new Credentials(server, "admin", password);
