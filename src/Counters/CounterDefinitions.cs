@@ -3,8 +3,8 @@
 //
 //   <archive unix_timestamp="<seconds since 1970 UTC>" msecs_since_boot="<milliseconds>">
 //     <object name="system" oid="1">
-//       <counter name="nfs_ops" id="2" flag="2883584" type="2" size="8"/>
-//       <counter name="sys_latency_hist" id="3" flag="2883584" type="2" size="24" x_name="&lt;1ms,&lt;10ms,&gt;10ms"/>
+//       <counter name="nfs_ops" id="2" flag="3670016" type="2" size="8"/>
+//       <counter name="sys_latency_hist" id="3" flag="3670016" type="2" size="24" x_name="&lt;1ms,&lt;10ms,&gt;10ms"/>
 //     </object>
 //   </archive>
 //

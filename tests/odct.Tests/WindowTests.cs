@@ -66,6 +66,7 @@ namespace odct.Tests
                 progress.InitAndShow(744, state => cancelled = true);
                 Assert.False(cancelled);
             });
+            odct.Clusters.CmaplWrapper.CleanupDlls();
             new TempFolder().Cleanup();
             Assert.Contains("700000112202/configuration/system-get-info.xml", new CollectedPayload(target, "").Entries.Keys);
         }
