@@ -22,7 +22,8 @@ namespace odct
 
         public Credentials(string delimitedHostCredentials, char delimiter = CREDENTIAL_DELIMITER)
         {
-            String[] split = delimitedHostCredentials.Split(delimiter);
+            // At most three fields, so a password holding the delimiter stays whole.
+            String[] split = delimitedHostCredentials.Split(new char[] { delimiter }, 3);
             Initialize(split[0].Trim(), split[1].Trim(), split[2].Trim());
         }
 

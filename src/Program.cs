@@ -114,7 +114,7 @@ namespace odct
                 messenger.sendInfo("Program.VerifyAll() started.");
                 VerifyResults vr = cred.Verify(messenger);
                 vr.logResults(messenger, "Program", cred.Server);
-                lastVerify.Add(cred.Server, cred.verifyResults.resultDescription);
+                lastVerify[cred.Server] = cred.verifyResults.resultDescription;
             }
             
             messenger.sendInfo("Summary of Filers Processed:");
@@ -299,14 +299,16 @@ namespace odct
             string[] delimHost = OdctSettings.Instance.GetValue("ControllerConnection", "Hosts", string.Empty).Split(hostSplit);
 
             List<Credentials> credentials = new List<Credentials>();
-            StreamReader sr = new StreamReader(hostDefinitionsFilename);
-            string line = sr.ReadLine();
-            while (line != null)
+            using (StreamReader sr = new StreamReader(hostDefinitionsFilename))
             {
-                Credentials cred = new Credentials(line, '\t');
-                cred.messenger = messenger;
-                credentials.Add(cred);
-                line = sr.ReadLine();
+                string line = sr.ReadLine();
+                while (line != null)
+                {
+                    Credentials cred = new Credentials(line, '\t');
+                    cred.messenger = messenger;
+                    credentials.Add(cred);
+                    line = sr.ReadLine();
+                }
             }
             return credentials;
         }

@@ -65,7 +65,8 @@ namespace odct {
         string messageText = string.Format(odct.Properties.Resources.NEW_VERSION_AVAILABLE_MESSAGE_TXT,
                                            odctv.Latest,
                                            odct.Properties.Resources.ODCT_APP_NAME,
-                                           odct.Properties.Resources.ODCT_DOWNLOAD_URL);
+                                           odct.Properties.Resources.ODCT_DOWNLOAD_URL,
+                                           odctv.GetVersion());
         ShowWarning(odct.Properties.Resources.NEW_VERSION_AVAILABLE_TITLE, messageText);
       }
 

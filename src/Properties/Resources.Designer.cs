@@ -131,6 +131,7 @@ namespace odct.Properties {
         /// <summary>
         ///   Looks up a localized string similar to A newer {1} version is available on the download server!
         ///
+        ///Installed: {3}
         ///Available: {0}.
         ///Please download it from {2}.
         /// </summary>

@@ -176,8 +176,7 @@ namespace odct.Settings
                 counters.Add("iscsi.iscsi_write_ops",             DefaultCounterFrequency);
             }
 
-            // 8.2 ignores isClusterMode. Any other version string falls through and returns an
-            // empty set, dropping even the common counters.
+            // 8.2 ignores isClusterMode.
             if (DefaultPredefinedApplication.Equals(app) && "8.2".Equals(version))
             {
                 counters.Add("system.hdd_data_read",                        DefaultCounterFrequency);
@@ -213,7 +212,8 @@ namespace odct.Settings
                 return new Dictionary<string, int>();
             }
 
-            return new Dictionary<string, int>();
+            // "trt" with any other version, and 8.1 outside cluster mode, keeps what was built.
+            return DefaultPredefinedApplication.Equals(app) ? counters : new Dictionary<string, int>();
         }
 
         /// <summary>

@@ -115,6 +115,8 @@ namespace odct.Settings {
         // RemoveAll leaves no root node, which the check below replaces with an empty root
         // element.
         onlineXmlVersion.RemoveAll();
+      } finally {
+        reader.Close();
       }
 
       System.Xml.XmlNode rootNode = RootNode;

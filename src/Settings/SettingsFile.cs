@@ -136,10 +136,12 @@ namespace odct.Settings
                 keyNode = xmlSettings.CreateElement(key);
                 sectionNode.AppendChild(keyNode);
             }
-            // Deleting returns false even though it succeeds, and an empty section is left in
-            // place.
+            // Deleting leaves an empty section in place.
             if (value == null)
+            {
                 sectionNode.RemoveChild(keyNode);
+                result = true;
+            }
             else
             {
                 keyNode.InnerText = value;
@@ -177,11 +179,11 @@ namespace odct.Settings
             xmlSettings.OmitXmlDeclaration = true;
 
             // Save the settings XML file
-            XmlWriter xmlWriter = XmlWriter.Create(SettingsXmlFileName, xmlSettings);
-            // this is required here because the local writer settings hide the xmlSettings field.
-            this.xmlSettings.Save(xmlWriter);
-            // The writer is not closed if Save throws, leaving the file handle open.
-            xmlWriter.Close();
+            using (XmlWriter xmlWriter = XmlWriter.Create(SettingsXmlFileName, xmlSettings))
+            {
+                // this is required here because the local writer settings hide the xmlSettings field.
+                this.xmlSettings.Save(xmlWriter);
+            }
         }
 
         /// <summary>
@@ -279,9 +281,10 @@ namespace odct.Settings
                 }
                 catch
                 {
-                    // A file that cannot be parsed is silently discarded; the next save overwrites
-                    // it with empty settings.
+                    // A file that cannot be parsed is discarded for empty settings, and AutoSave is
+                    // turned off so that no change overwrites the user's file.
                     xmlSettings.RemoveAll();
+                    AutoSave = false;
                 }
             }
             // Ensure the settings file has a root node

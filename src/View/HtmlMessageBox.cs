@@ -26,9 +26,9 @@ namespace odct.View {
     }
 
     public static System.Windows.Forms.DialogResult Show(System.Windows.Forms.Form parent, string title, string message) {
-      HtmlMessageBox msgBox = new HtmlMessageBox(title, message);
-
-      return msgBox.ShowDialog(parent);
+      using (HtmlMessageBox msgBox = new HtmlMessageBox(title, message)) {
+        return msgBox.ShowDialog(parent);
+      }
     }
 
     private void HtmlMessageBox_Load(object sender, EventArgs e) {

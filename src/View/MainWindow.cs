@@ -282,6 +282,8 @@ namespace odct.View
             // there during collection.
             string target = SaveFileTextBox.Text;
             string temp = Collector.GetTempPath(target);
+            // The collector of an earlier run is not cancelled again.
+            collector = null;
 
             // setup a progressbar for our collection process
             MessageProgress progressBar = new MessageProgress();
@@ -324,8 +326,10 @@ namespace odct.View
                 // flush our log
                 logFile.closeMessenger();
 
-                // inform the collector that we wish to stop collection immediately
-                collector.Cancel();
+                // inform the collector that we wish to stop collection immediately; the work was
+                // stopped before it made one if there is none
+                if (collector != null)
+                    collector.Cancel();
             });
         }
 
@@ -591,9 +595,10 @@ namespace odct.View
 
         private void ShowHideGridPassword()
         {
+            // Repaints each row, so that CellFormatting masks or shows its password again.
             foreach (DataGridViewRow dgr in ControllerDataGrid.Rows)
             {
-                dgr.Selected = true;
+                ControllerDataGrid.InvalidateRow(dgr.Index);
             }
         }
 
