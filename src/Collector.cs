@@ -199,10 +199,21 @@ namespace odct
                         // so every thread works on a distinct node and signals its own event.
                         Thread thread = new Thread(() =>
                         {
-                            // If CollectPerformanceCounters throws, the thread ends before Set,
-                            // and WaitAll below never returns for this node.
-                            cn.CollectPerformanceCounters();
-                            waiter.Set();
+                            // Whatever CollectPerformanceCounters throws marks this node's counters
+                            // as failed, and Set always runs, so WaitAll below returns.
+                            try
+                            {
+                                cn.CollectPerformanceCounters();
+                            }
+                            catch (Exception e)
+                            {
+                                cn.performanceCollectionFailed = true;
+                                messenger.sendException(e);
+                            }
+                            finally
+                            {
+                                waiter.Set();
+                            }
                         });
                         thread.IsBackground = true;
                         threads.Add(thread);
@@ -246,6 +257,8 @@ namespace odct
         /// </summary>
         public void Process7ModeCredentials(ICollection<Credentials> creds, Credentials c, string targetTempPath, ref NaServer.TRANSPORT_TYPE transportType)
         {
+            // The server whose collection is under way, so that a failure is recorded under it.
+            string server = c.Server;
             try
             {
                 // Update client 
@@ -261,6 +274,7 @@ namespace odct
                 if (ShouldCollectPartner(creds, partner))
                 {
                     messenger.sendInfo(" Collector.Collect() calling CollectFilerConfigurationAndGetPartnerAddress() for partner.");
+                    server = partner;
                     // The partner is reached with the same user name and password as its HA peer.
                     // The verifyResults from self are overwritten by the partner's results.
                     CollectFilerConfigurationAndGetPartnerAddress(new Credentials(partner, c.Username, c.Password), targetTempPath, out verifyResults);
@@ -280,7 +294,7 @@ namespace odct
                 results.collected = false;
                 results.description = ex.Message;
                 results.count = 1;
-                collectionResultsByServer.Add(c.Server, results);
+                collectionResultsByServer.Add(server, results);
             }
         }
 
@@ -325,9 +339,12 @@ namespace odct
             }
             if (runEvents.Count > 0)
             {
-                // WaitAll blocks until every filer thread signals. It is skipped when nothing was
-                // collected because an empty handle array throws.
-                WaitHandle.WaitAll(runEvents.ToArray());
+                // Waits until every filer thread signals, one handle at a time, since WaitAll
+                // takes no more than 64 handles.
+                foreach (EventWaitHandle runEvent in runEvents)
+                {
+                    runEvent.WaitOne();
+                }
             }    
         }
 
@@ -662,11 +679,12 @@ namespace odct
             NodeObject.Add("system-model", new JsonString(cn.systemModel));
             NodeObject.Add("address", new JsonString(cn.nodeMgmtIp));
             NodeObject.Add("partner-name", new JsonString(cn.PartnerName));
-            // The partner must be a node of the same cluster. The indexer throws
-            // KeyNotFoundException when PartnerName is not in nodeNamesToNodes.
-            string partnerSystemId = cn.cluster.nodeNamesToNodes[cn.PartnerName].FilerSystemId;
-            NodeObject.Add("partner-system-id", new JsonString(cn.cluster.nodeNamesToNodes[cn.PartnerName].FilerSystemId));
-            NodeObject.Add("partner-address", new JsonString(cn.cluster.nodeNamesToNodes[cn.PartnerName].nodeMgmtIp));
+            // A node without a partner in the same cluster, such as the node of a single-node
+            // cluster, gets empty partner values.
+            ClusterNode partner;
+            cn.cluster.nodeNamesToNodes.TryGetValue(cn.PartnerName ?? "", out partner);
+            NodeObject.Add("partner-system-id", new JsonString(partner == null ? null : partner.FilerSystemId));
+            NodeObject.Add("partner-address", new JsonString(partner == null ? null : partner.nodeMgmtIp));
             return new KeyValuePair<JsonString, JsonValue>(new JsonString(cn.FilerSerialNumber), NodeObject);
         }
 
@@ -674,7 +692,9 @@ namespace odct
         {
             // A null partner is returned when verification or collection failed, so a failed filer
             // never triggers partner collection.
-            if ((!Options.GetAutoCollectHaPartners()) || (String.IsNullOrEmpty(partner)))
+            // A partner already processed, e.g. for its HA peer listed under another address, is
+            // not collected again.
+            if ((!Options.GetAutoCollectHaPartners()) || (String.IsNullOrEmpty(partner)) || collectionResultsByServer.ContainsKey(partner))
             {
                 return false;
             }

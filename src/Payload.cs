@@ -9,14 +9,15 @@ namespace odct
     public class Payload
     {
         /// <summary>
-        /// Adds the directory contents at the root of the archive and overwrites targetPath. The
-        /// ZipFile is not disposed.
+        /// Adds the directory contents at the root of the archive and overwrites targetPath.
         /// </summary>
         public static void Zip(string sourcePath, string targetPath)
         {
-            ZipFile zip = new ZipFile();
-            zip.AddDirectory(sourcePath);
-            zip.Save(targetPath);
+            using (ZipFile zip = new ZipFile())
+            {
+                zip.AddDirectory(sourcePath);
+                zip.Save(targetPath);
+            }
         }
     }
     public static class ExtensionMethods

@@ -18,24 +18,27 @@ namespace odct.Clusters
 			{
 				// ONTAP 8.1 meta data is inside compressed ccma file.
 				filepath = ccmaFilePath;
-				FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read);
-				GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress);
 				string tempString = Path.GetTempFileName();
 				// GetTempFileName has already created the file, so FileMode.Open succeeds; the
-				// temp file is deleted after parsing.
-				FileStream uncompressed = new FileStream(tempString, FileMode.Open, FileAccess.Write);
-				byte[] buffer = new byte[4096];
-				int n;
-				while((n = gzip.Read(buffer, 0, buffer.Length)) > 0) {
-				      uncompressed.Write(buffer, 0, n);
+				// streams are closed and the temp file deleted also when the copy or parse fails.
+				try
+				{
+					using (FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
+					using (GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress))
+					using (FileStream uncompressed = new FileStream(tempString, FileMode.Open, FileAccess.Write))
+					{
+						byte[] buffer = new byte[4096];
+						int n;
+						while((n = gzip.Read(buffer, 0, buffer.Length)) > 0) {
+						      uncompressed.Write(buffer, 0, n);
+						}
+					}
+					metaXml = ArchiveParser.getArchiveXmlAsString (tempString);
 				}
-				// The streams are disposed only on the normal path; an exception in the copy loop
-				// leaves them and the temp file behind.
-				fs.Dispose();
-				uncompressed.Dispose();
-				gzip.Dispose();
-				metaXml = ArchiveParser.getArchiveXmlAsString (tempString);
-				File.Delete (tempString);
+				finally
+				{
+					File.Delete (tempString);
+				}
 			} else 
 			{ // Other versions keep the meta data in a separate .meta file.
 				filepath = ccmaFilePath + ".meta";

@@ -34,6 +34,14 @@ namespace odct.Clusters
         public string PartnerName { get; private set; }
         public string systemModel { get; private set; }
         public Messenger messenger { get; private set; }
+        /// <summary>
+        /// The spi web path is reached over the transport the XML API was verified on, so the
+        /// credentials go over plain HTTP only where HTTPS failed and settings allow HTTP.
+        /// </summary>
+        public string spiScheme
+        {
+            get { return credentials.naServer.TransportType == NaServer.TRANSPORT_TYPE.HTTPS ? "https" : "http"; }
+        }
 
         public ClusterNode()
         {
@@ -181,12 +189,11 @@ namespace odct.Clusters
                     }
                         messenger.sendDebug(string.Format("ClusterNode {0} parseArchiveFiles() done with progressLock for ProgressIncrement.", nodeName));
 
-                        // Removes the per-node temp folder after every archive. This only works if
-                        // the folder is empty by then, which depends on the delete above having
-                        // removed both downloaded files.
+                        // Removes the per-node temp folder after every archive, with whatever an
+                        // earlier failed download left in it.
                         if (OdctSettings.Instance.GetDeleteCcmaCopiesAfterProcessing())
                         {
-                            Directory.Delete(getLocalArchiveDirectory());
+                            Directory.Delete(getLocalArchiveDirectory(), true);
                         }
                     }
                     catch (OdctCmaplFailureException)
@@ -271,6 +278,9 @@ namespace odct.Clusters
                 }
                 messenger.sendError(string.Format("... on filename: {0}", str));
                 messenger.sendError(exception.ToString());
+                // Wrapping in this type lets CollectPerformanceCounters mark the whole
+                // performance collection as failed.
+                throw new OdctClusterCounterCollectionFailedException("Unexpected error during counter collection", exception);
             }
             messenger.sendDebug(string.Format("ClusterNode {0} ...parse81ArchiveFiles() processed {1} files.", nodeName, filesProcessed));
         }
@@ -546,7 +556,7 @@ namespace odct.Clusters
         public List<string> getArchiveBaseList(string httpStringFormat = null, String regexStringFormat = null)
         {
             messenger.sendDebug(string.Format("ClusterNode {0} getArchiveBaseList() started.", nodeName));
-            var httpFormat = "http://{0}/spi/{1}/etc/log/stats/ccma/kernel/";
+            var httpFormat = "{2}://{0}/spi/{1}/etc/log/stats/ccma/kernel/";
             if (!string.IsNullOrEmpty(httpStringFormat))
             {
                 httpFormat = httpStringFormat;
@@ -562,9 +572,9 @@ namespace odct.Clusters
                 webClient.Credentials = new NetworkCredential(credentials.Username, credentials.Password);
                 try
                 {                    
-                    // {0} is the management IP and {1} is the node name. nodeMgmtIp must be set
-                    // before this call, because the constructor does not set it.
-                    var url = string.Format(httpFormat, nodeMgmtIp, nodeName);
+                    // {0} is the management IP, {1} is the node name and {2} the scheme. nodeMgmtIp
+                    // must be set before this call, because the constructor does not set it.
+                    var url = string.Format(httpFormat, nodeMgmtIp, nodeName, spiScheme);
                     var downloadString = webClient.DownloadString(url);
                     Regex regex = new Regex(regexformat);
                     var matches = regex.Matches(downloadString);
@@ -640,8 +650,8 @@ namespace odct.Clusters
             messenger.sendDebug(string.Format("ClusterNode {0} ... filebase is {1}", nodeName, filebase));
 
             string localpath = getLocalArchiveDirectory();
-            string sourcepath = string.Format("http://{0}/spi/{1}/etc/log/stats/ccma/kernel",
-                                              nodeMgmtIp, nodeName);
+            string sourcepath = string.Format("{2}://{0}/spi/{1}/etc/log/stats/ccma/kernel",
+                                              nodeMgmtIp, nodeName, spiScheme);
             string ccmafilename = string.Format("{0}.ccma", filebase);
             string metaFilename = string.Format("{0}.ccma.meta", filebase);
             string gzFilename = string.Format("{0}.ccma.gz", filebase);

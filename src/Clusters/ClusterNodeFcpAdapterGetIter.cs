@@ -29,8 +29,15 @@ namespace odct.Clusters
             // Overrides Section.Process
             string zapiCommand = ZapiCommand;
             NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(zapiCommand);
-            // The field list is passed as one text value rather than as child elements.
-            api.AddNewChild("desired-attributes", "<fcp-adapter-info><node-name></node-name><adapter></adapter><media-type></media-type><speed></speed><firmware-rev></firmware-rev><state></state></fcp-adapter-info>");
+            // The field list is passed as empty child elements of fcp-adapter-info.
+            NetApp.Manage.NaElement desiredAttributes = new NetApp.Manage.NaElement("desired-attributes");
+            NetApp.Manage.NaElement desiredInfo = new NetApp.Manage.NaElement("fcp-adapter-info");
+            foreach (string field in new string[] { "node-name", "adapter", "media-type", "speed", "firmware-rev", "state" })
+            {
+                desiredInfo.AddNewChild(field, "");
+            }
+            desiredAttributes.AddChildElement(desiredInfo);
+            api.AddChildElement(desiredAttributes);
             api.AddNewChild("max-records", "1000");
             NetApp.Manage.NaElement filter = new NetApp.Manage.NaElement("query");
             NetApp.Manage.NaElement fcpAdapter = new NetApp.Manage.NaElement("fcp-adapter-info");

@@ -18,15 +18,20 @@ namespace odct.Clusters
 			FinishConstructor();
 		}
         /// <summary>
-        /// The built zapiCommand is not used; the request is plain options-list-info with no node
-        /// argument.
+        /// The built zapiCommand is not used; the request is plain options-list-info, tunnelled to
+        /// the node.
         /// </summary>
         protected override NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
             string zapiCommand = String.Format("{0}-{1}", thisClusterNode.nodeName, ZapiCommand);
             NaElement api = new NaElement(ZapiCommand);
-            return SafeInvokeElement(api);
+            // Tunnelling applies to the shared server object until resetVfilerTunneling is called
+            // below, which restores the cluster context for the sections that follow.
+            credentials.naServer.SetVfilerTunneling(thisClusterNode.nodeName);
+            NaElement returnValue = SafeInvokeElement(api);
+            credentials.resetVfilerTunneling();
+            return returnValue;
         }
         public override String GetZapiCommandString()
         {

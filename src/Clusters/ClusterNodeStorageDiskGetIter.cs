@@ -30,10 +30,13 @@ namespace odct.Clusters
             NetApp.Manage.NaElement naStorageDiskInfo = new NetApp.Manage.NaElement("storage-disk-info");
             NetApp.Manage.NaElement naDiskRaidInfo = new NetApp.Manage.NaElement("disk-raid-info");
             // The query keeps disks whose container type is not unassigned and that are usable as
-            // root; no node field appears in it, so the result is not narrowed to this node.
+            // root, owned by this node.
             naDiskRaidInfo.AddNewChild("container-type", "!unassigned");
             naDiskRaidInfo.AddNewChild("is-usable-as-root", "true");
             naStorageDiskInfo.AddChildElement(naDiskRaidInfo);
+            NetApp.Manage.NaElement naDiskOwnershipInfo = new NetApp.Manage.NaElement("disk-ownership-info");
+            naDiskOwnershipInfo.AddNewChild("owner-node-name", cn.nodeName);
+            naStorageDiskInfo.AddChildElement(naDiskOwnershipInfo);
 			naQuery.AddChildElement(naStorageDiskInfo);
             NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);
 			api.AddChildElement(naQuery);

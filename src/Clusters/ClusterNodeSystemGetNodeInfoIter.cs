@@ -28,10 +28,9 @@ namespace odct.Clusters
             string zapiCommand = ZapiCommand;
             messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", zapiCommand, cn.nodeName));
             NetApp.Manage.NaElement naQuery = new NetApp.Manage.NaElement("query");
-            NetApp.Manage.NaElement naInfo = new NetApp.Manage.NaElement("system-get-node-info");
-            NetApp.Manage.NaElement naNetInterfaceInfo = new NetApp.Manage.NaElement("node");
-            // The node name is added as a child with an empty element name under "node".
-            naNetInterfaceInfo.AddNewChild("", cn.nodeName);
+            NetApp.Manage.NaElement naInfo = new NetApp.Manage.NaElement("system-info");
+            // The query is filtered on system-name, so only the record for this node comes back.
+            NetApp.Manage.NaElement naNetInterfaceInfo = new NetApp.Manage.NaElement("system-name", cn.nodeName);
             naInfo.AddChildElement(naNetInterfaceInfo);
             naQuery.AddChildElement(naInfo);
             NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);

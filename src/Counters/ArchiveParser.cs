@@ -264,21 +264,26 @@ namespace odct.Counters
 			// index writer by oid.
 			PrepareOutputFiles();
 
-			while (thisRecordStart < allBytes.Length)
+			try
 			{
-				// getRecordEnd throws on a zero or overrunning length, which aborts the whole
-				// archive and leaves the writers open.
-				int thisRecordEnd = getRecordEnd(thisRecordStart);
-
-				InstanceHeader ih = new InstanceHeader(ref allBytes, thisRecordStart);
-				if (recordIsNeeded(ih))
+				while (thisRecordStart < allBytes.Length)
 				{
-					writeDataRow(thisRecordStart);
-				}
-				thisRecordStart = thisRecordEnd + 1;
-			}
+					// getRecordEnd throws on a zero or overrunning length, which aborts the whole
+					// archive; the writers are closed all the same.
+					int thisRecordEnd = getRecordEnd(thisRecordStart);
 
-			CloseOutputFiles();
+					InstanceHeader ih = new InstanceHeader(ref allBytes, thisRecordStart);
+					if (recordIsNeeded(ih))
+					{
+						writeDataRow(thisRecordStart);
+					}
+					thisRecordStart = thisRecordEnd + 1;
+				}
+			}
+			finally
+			{
+				CloseOutputFiles();
+			}
 
 			return 1;
 		}

@@ -32,7 +32,7 @@ namespace odct.Counters
             messenger.sendDebug(string.Format("ClusterNode {0} ... filename is {1}", clusterNode.nodeName, fileName));
             // localPath is set only here, so deleteLocalFile must be called after ReadAsBytes.
             localPath = System.IO.Path.Combine(clusterNode.getLocalArchiveDirectory(), fileName);
-            spiPath = String.Format("http://{0}/spi/{1}/etc/log/stats/archive/{2}", clusterNode.nodeMgmtIp, clusterNode.nodeName, fileName);
+            spiPath = String.Format("{3}://{0}/spi/{1}/etc/log/stats/archive/{2}", clusterNode.nodeMgmtIp, clusterNode.nodeName, fileName, clusterNode.spiScheme);
 
             // The file is copied to disk first and then read back whole into memory.
             clusterNode.copySpiFileToLocal(spiPath, localPath);

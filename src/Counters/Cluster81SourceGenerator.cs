@@ -19,7 +19,7 @@ namespace odct.Counters
 
             // Only names of the form stats_archive_data_ followed by 10, 8 and 6 digits and ending
             // in .gz are picked up.
-            filenames = clusterNode.getArchiveBaseList("http://{0}/spi/{1}/etc/log/stats/archive/", "<A HREF=\"(?<filebase>stats_archive_data_\\d{10}_\\d{8}_\\d{6}.gz)\">");
+            filenames = clusterNode.getArchiveBaseList("{2}://{0}/spi/{1}/etc/log/stats/archive/", "<A HREF=\"(?<filebase>stats_archive_data_\\d{10}_\\d{8}_\\d{6}.gz)\">");
 
             foreach (string s in filenames)
             {

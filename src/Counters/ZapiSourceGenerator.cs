@@ -71,6 +71,11 @@ namespace odct.Counters
             NaElement fileListOutputFiles = fileListOutputNext.GetChildByName("files");
             List<NaElement> availableFilesList = fileListOutputFiles.GetChildren();
 
+            //Then release the iter tag on the filer
+            NaElement fileListEnd = new NaElement("file-list-directory-iter-end");
+            fileListEnd.AddNewChild("tag", tag);
+            server.InvokeElem(fileListEnd);
+
             //Now take out any that aren't files and any that are within an hour of latest archive
             for (int i = availableFilesList.Count - 1; i >= 0; i--)
             {

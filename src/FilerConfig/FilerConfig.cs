@@ -398,13 +398,14 @@ namespace odct.FilerConfig
         }
         public FilerConfiguration Build()
         {
-            // The configuration is built only on the first call, and later calls return the same
-            // instance. If Build throws, the field is already set, so the next call returns the
-            // partly built configuration without retrying.
+            // The configuration is built only on the first call that succeeds, and later calls
+            // return the same instance. If Build throws, the field stays null, so the next call
+            // builds it again.
             if (configuration == null)
             {
-                configuration = new FilerConfiguration();
-                configuration.Build(credentials, messenger);
+                FilerConfiguration built = new FilerConfiguration();
+                built.Build(credentials, messenger);
+                configuration = built;
             }
             return configuration;
         }

@@ -31,10 +31,8 @@ namespace odct.FilerConfig
             string zapiCommand = ZapiCommand;
             NaElement api = new NaElement(zapiCommand);
 
-            NaElement arg = new NaElement("args");
-            arg.AddNewChild("node-name", cn.nodeName);
-            arg.AddNewChild("system-host-id", cn.FilerSystemId);
-            api.AddChildElement(arg);
+            api.AddNewChild("node-name", cn.nodeName);
+            api.AddNewChild("system-host-id", cn.FilerSystemId);
             return SafeInvokeElement(api);
         }
 	}

@@ -121,11 +121,13 @@ namespace odct.Json {
     }
 
     /// <summary>
-    /// The text is wrapped in quotes exactly as given; quotes, backslashes and newlines inside it
-    /// are not escaped.
+    /// The text is wrapped in quotes, with quotes, backslashes and control characters inside it
+    /// escaped; null gives an empty string.
     /// </summary>
     public override string toString() {
-      return string.Format("\"{0}\"", js);
+      string escaped = System.Text.RegularExpressions.Regex.Replace(js ?? "", "[\"\\\\\\x00-\\x1f]",
+        m => m.Value == "\"" || m.Value == "\\" ? "\\" + m.Value : string.Format("\\u{0:x4}", (int)m.Value[0]));
+      return string.Format("\"{0}\"", escaped);
     }
   }
 }

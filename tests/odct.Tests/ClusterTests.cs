@@ -19,11 +19,16 @@ namespace odct.Tests
                 "storage-adapter-get-adapter-info-cluster1-02-0a.xml", "storage-adapter-get-adapter-list.xml",
                 "system-cli-node-show-fields-all.xml", "volume-get-iter.xml", "volume-options-list-info-vs1-vs1_data.xml",
                 "volume-options-list-info-vs1-vs1_root.xml" }, payload.Names(cluster + "configuration/").Select(Path.GetFileName));
-            foreach (string node in new[] { "721540000101/", "721540000102/" })
+            foreach (string name in new[] { "cluster1-01", "cluster1-02" })
             {
-                Assert.Equal(8, payload.Names(cluster + node + "configuration/").Length);
-                Assert.Equal(10, payload.Names(cluster + node + "counters/").Length);
-                Assert.Single(payload.Names(cluster + node + "diagnostics/"));
+                string node = cluster + "7215400001" + name.Substring(9) + "/configuration/";
+                Assert.Equal(9, payload.Names(node).Length);
+                Assert.Equal(10, payload.Names(node.Replace("configuration", "counters")).Length);
+                Assert.Single(payload.Names(node.Replace("configuration", "diagnostics")));
+                // The node's own system info, disks and options.
+                Assert.Contains("<system-name>" + name + "</system-name>", payload[node + "system-get-node-info-iter-" + name + ".xml"]);
+                Assert.Contains("<owner-node-name>" + name + "</owner-node-name>", payload[node + "storage-disk-get-iter-" + name + ".xml"]);
+                Assert.Contains("<value>" + name + "</value>", payload[node + "options-list-info-" + name + ".xml"]);
             }
             string local = StandInFixture.ArchiveStart(2).ToLocalTime().ToString("yyyy-MM-dd/'{0}'/'hour'_HH_mm");
             string[] rows = payload[cluster + "721540000101/counters/" + string.Format(local, "system") + "_hourly.csv"].Trim().Split('\n');
@@ -51,7 +56,7 @@ namespace odct.Tests
             const string node = "0f4c1e66-7b1c-11e3-9a5e-123478563412/700000081402/";
             CollectedPayload payload = StandInFixture.Collect(OdctSettings.Instance, StandInFixture.Host("127.0.0.20"));
 
-            Assert.Equal(8, payload.Names(node + "configuration/").Length);
+            Assert.Equal(9, payload.Names(node + "configuration/").Length);
             Assert.Equal(4, payload.Names(node + "counters/").Length);
             string[] rows = payload[string.Format("{0}counters/{1:yyyy-MM-dd}/volume/hour_{1:HH}.csv", node, StandInFixture.ArchiveStart(2))].Trim().Split('\n');
             Assert.Equal(5, rows.Length);
@@ -60,7 +65,10 @@ namespace odct.Tests
             DateTime first = StandInFixture.ArchiveStart(3);
             Assert.Equal(string.Format("{0}diagnostics/stats_archive_data_{1}_{2:yyyyMMdd_HHmmss}.xml", node, (first - new DateTime(1970, 1, 1)).TotalSeconds, first),
                 payload.Names(node + "diagnostics/").Single());
+            Assert.Contains("\"cluster-location\":\"lab \\\"row 2\\\"\",", payload["manifest.json"]);
             Assert.Contains("\"cluster-version\":\"8.1.4 clustered Data ONTAP\"", payload["manifest.json"]);
+            // Its nodes are not HA partners.
+            Assert.Contains("\"partner-name\":\"\",\n\"partner-system-id\":\"\",\n\"partner-address\":\"\"", payload["manifest.json"]);
             Assert.Contains("\"700000081401\":{\n\"collected\":true,", payload["manifest.json"]);
         }
     }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using odct.Settings;
+using StorageSystem;
 using Xunit;
 
 namespace odct.Tests
@@ -59,17 +60,20 @@ namespace odct.Tests
             CollectorOptions noCounters = new CollectorOptions { AutoCollectHaPartner = true, AppCountersRequested = "" };
             CollectedPayload payload = StandInFixture.Collect(noCounters,
                 StandInFixture.Host("127.0.0.2"), StandInFixture.Host("127.0.0.2"), StandInFixture.Host("127.0.0.3", "wrong"),
-                StandInFixture.Host("127.0.0.9"), StandInFixture.Host("127.0.0.4"));
+                StandInFixture.Host("127.0.0.9"), StandInFixture.Host("127.0.0.4"), StandInFixture.Host("127.0.0.5"));
 
-            // The partner is listed with its own (wrong) credentials, so it is not collected with filer-a's.
-            Assert.Equal(new[] { "700000112201" }, payload.Entries.Keys.Where(name => name.Contains("/")).Select(name => name.Split('/')[0]).Distinct());
+            // The partner is listed with its own (wrong) credentials, so it is not collected with
+            // filer-a's; filer-c's partner name resolves to a cluster, which is refused.
+            Assert.Equal(new[] { "700000081501", "700000112201" }, payload.Entries.Keys.Where(name => name.Contains("/")).Select(name => name.Split('/')[0]).Distinct().OrderBy(name => name));
             Assert.Empty(payload.Names("700000112201/counters/"));
             string[] summary = {
                 "127.0.0.2 : Configuration collected successfully with credentials provided.",
                 "127.0.0.2 : Duplicate filer collection request identified, duplicate not processed.",
                 "127.0.0.3 : Filer refused access with the credentials provided.",
                 "127.0.0.9 : Failed to connect to filer at address provided.",
-                "127.0.0.4 : Version 8.0 system identified, this version is not supported by Onsite Data Collection Tool." };
+                "127.0.0.4 : Version 8.0 system identified, this version is not supported by Onsite Data Collection Tool.",
+                "127.0.0.5 : Configuration collected successfully with credentials provided.",
+                "127.0.0.10 : cDOT not implemented" };
             foreach (string line in summary)
                 Assert.Contains("Info - " + line, payload.Messages);
 
@@ -78,6 +82,7 @@ namespace odct.Tests
             Assert.Contains("\"127.0.0.3\":{\n\"collected\":false,\n\"failure-description\":\"Filer refused access with the credentials provided.\"", manifest);
             Assert.Contains("\"127.0.0.9\":{\n\"collected\":false,\n\"failure-description\":\"Failed to connect to filer at address provided.\"", manifest);
             Assert.Contains("\"127.0.0.4\":{\n\"collected\":false,", manifest);
+            Assert.Contains("\"127.0.0.10\":{\n\"collected\":false,\n\"failure-description\":\"cDOT not implemented\"", manifest);
         }
 
         [Fact]
@@ -87,15 +92,42 @@ namespace odct.Tests
             try
             {
                 CollectorOptions options = new CollectorOptions { AutoCollectHaPartner = false, AppCountersRequested = "trt" };
-                CollectedPayload payload = StandInFixture.Collect(options, StandInFixture.Host("127.0.0.2"));
+                CollectedPayload payload = StandInFixture.Collect(options, StandInFixture.Host("127.0.0.2"), StandInFixture.Host("127.0.0.5"));
 
                 Assert.Empty(payload.Names("700000112202/"));
                 Assert.Equal(4, payload.Names("700000112201/counters/").Length);
+                // An 8.1 7-Mode filer gets the common counters and its own.
+                Assert.Equal(5, payload.Names("700000081501/counters/").Length);
                 Assert.Contains(CountersOf("700000112201", "volume", StandInFixture.ArchiveStart(3)), payload.Entries.Keys);
             }
             finally
             {
                 OdctSettings.Instance.SetValue("Collection", "PerformanceFilesCollectionLimit", null);
+            }
+        }
+
+        [Fact]
+        public void MoreThan64FilersAreAllCollected()
+        {
+            // 65 stand-in filers, each with its own serial number, on 127.0.1.1 to 127.0.1.65.
+            string data = Path.Combine(StandInFixture.Folder, "many");
+            Directory.CreateDirectory(data);
+            foreach (string name in new[] { "counters.xml", "7mode.xml" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "systems", name), Path.Combine(data, name));
+            File.WriteAllText(Path.Combine(data, "systems.xml"), "<systems>" + string.Concat(Enumerable.Range(1, 65).Select(i => string.Format(
+                "<system name=\"many-{0}\" kind=\"7mode\" address=\"127.0.1.{0}\" user=\"admin\" password=\"stand-in\" version=\"NetApp Release 8.2.4 7-Mode\" serial=\"71000000{0:D4}\" id=\"{0}\" model=\"FAS3250\" partner=\"many-{1}\" />",
+                i, i % 65 + 1))) + "</systems>");
+            StandIn many = StandIn.Start(data);
+            try
+            {
+                CollectorOptions options = new CollectorOptions { AutoCollectHaPartner = false, AppCountersRequested = "trt" };
+                CollectedPayload payload = StandInFixture.Collect(options, Enumerable.Range(1, 65).Select(i => StandInFixture.Host("127.0.1." + i)).ToArray());
+
+                Assert.Equal(65, payload.Entries.Keys.Count(name => name.EndsWith("/configuration/system-get-info.xml")));
+            }
+            finally
+            {
+                many.Stop();
             }
         }
 
