@@ -20,17 +20,15 @@ namespace odct.Clusters
 
         protected override NaElement Process(string specificZapiCommand = null)
         {
-            string zc = ZapiCommand;
-            // zc holds the same value as ZapiCommand and is used only in this debug line.
-            messenger.sendDebug(string.Format("...GetNaElement(\"{0}\") {1} started.", zc, this.cliCommand));
+            messenger.sendDebug(string.Format("...GetNaElement(\"{0}\") {1} started.", ZapiCommand, this.cliCommand));
 
-            NaElement nc = new NaElement(ZapiCommand);
+            NaElement api = new NaElement(ZapiCommand);
             NaElement args = new NaElement("args");
             // The whole command string is passed as a single arg element.
             args.AddNewChild("arg", cliCommand);
-            nc.AddChildElement(args);
+            api.AddChildElement(args);
 
-            return SafeInvokeElement(nc);
+            return SafeInvokeElement(api);
         }
 
         public override string GetZapiCommandString()

@@ -22,8 +22,7 @@ namespace odct.Clusters
         protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = ZapiCommand;
-            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") {1} started.", zapiCommand,cliCommand));
+            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") {1} started.", ZapiCommand,cliCommand));
             NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);
             NetApp.Manage.NaElement cmdArgs = new NetApp.Manage.NaElement("args");
             cmdArgs.AddNewChild("arg", cliCommand);

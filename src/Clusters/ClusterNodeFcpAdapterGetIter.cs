@@ -27,8 +27,7 @@ namespace odct.Clusters
 		protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = ZapiCommand;
-            NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(zapiCommand);
+            NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);
             // The field list is passed as empty child elements of fcp-adapter-info.
             NetApp.Manage.NaElement desiredAttributes = new NetApp.Manage.NaElement("desired-attributes");
             NetApp.Manage.NaElement desiredInfo = new NetApp.Manage.NaElement("fcp-adapter-info");

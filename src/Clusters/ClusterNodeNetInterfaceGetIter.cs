@@ -26,8 +26,7 @@ namespace odct.Clusters
         protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = ZapiCommand;
-            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", zapiCommand, cn.nodeName));
+            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", ZapiCommand, cn.nodeName));
             NetApp.Manage.NaElement naQuery = new NetApp.Manage.NaElement("query");
             NetApp.Manage.NaElement naNetInterfaceInfo = new NetApp.Manage.NaElement("net-interface-info");
             // The filter matches on home node, so interfaces that currently sit on this node but

@@ -18,13 +18,11 @@ namespace odct.Clusters
 			FinishConstructor();
 		}
         /// <summary>
-        /// The built zapiCommand is not used; the request is plain options-list-info, tunnelled to
-        /// the node.
+        /// The request is plain options-list-info, tunnelled to the node.
         /// </summary>
         protected override NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = String.Format("{0}-{1}", thisClusterNode.nodeName, ZapiCommand);
             NaElement api = new NaElement(ZapiCommand);
             // Tunnelling applies to the shared server object until resetVfilerTunneling is called
             // below, which restores the cluster context for the sections that follow.

@@ -24,8 +24,7 @@ namespace odct.Clusters
         protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = ZapiCommand;
-            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", zapiCommand, cn.nodeName));
+            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", ZapiCommand, cn.nodeName));
             NetApp.Manage.NaElement naQuery = new NetApp.Manage.NaElement("query");
             NetApp.Manage.NaElement naStorageDiskInfo = new NetApp.Manage.NaElement("storage-disk-info");
             NetApp.Manage.NaElement naDiskRaidInfo = new NetApp.Manage.NaElement("disk-raid-info");

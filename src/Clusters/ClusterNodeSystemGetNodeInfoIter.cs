@@ -25,13 +25,12 @@ namespace odct.Clusters
         protected override NetApp.Manage.NaElement Process(string specificZapiCommand = null)
         {
             // Overrides Section.Process
-            string zapiCommand = ZapiCommand;
-            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", zapiCommand, cn.nodeName));
+            messenger.sendDebug(String.Format("...GetNaElement(\"{0}\") started. Node={1}", ZapiCommand, cn.nodeName));
             NetApp.Manage.NaElement naQuery = new NetApp.Manage.NaElement("query");
             NetApp.Manage.NaElement naInfo = new NetApp.Manage.NaElement("system-info");
             // The query is filtered on system-name, so only the record for this node comes back.
-            NetApp.Manage.NaElement naNetInterfaceInfo = new NetApp.Manage.NaElement("system-name", cn.nodeName);
-            naInfo.AddChildElement(naNetInterfaceInfo);
+            NetApp.Manage.NaElement naSystemName = new NetApp.Manage.NaElement("system-name", cn.nodeName);
+            naInfo.AddChildElement(naSystemName);
             naQuery.AddChildElement(naInfo);
             NetApp.Manage.NaElement api = new NetApp.Manage.NaElement(ZapiCommand);
 			api.AddChildElement(naQuery);

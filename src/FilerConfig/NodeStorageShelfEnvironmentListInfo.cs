@@ -28,8 +28,7 @@ namespace odct.FilerConfig
 		}
 		protected override NaElement Process(string specificZapiCommand = null)
         {
-            string zapiCommand = ZapiCommand;
-            NaElement api = new NaElement(zapiCommand);
+            NaElement api = new NaElement(ZapiCommand);
 
             api.AddNewChild("node-name", cn.nodeName);
             api.AddNewChild("system-host-id", cn.FilerSystemId);
