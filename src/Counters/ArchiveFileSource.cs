@@ -30,11 +30,11 @@ namespace odct.Counters
             byte[] buffer = new byte[4096];
             MemoryStream msoutput = new MemoryStream();
             // The value starts at 1 so that the loop body runs at least once.
-            int totalBytesRead = 1; // set to 1 to get initial entry into loop.
-            while (totalBytesRead > 0)
+            int bytesRead = 1; // set to 1 to get initial entry into loop.
+            while (bytesRead > 0)
             {
-                totalBytesRead = inStream.Read(buffer, 0, 4096);
-                msoutput.Write(buffer, 0, totalBytesRead);
+                bytesRead = inStream.Read(buffer, 0, 4096);
+                msoutput.Write(buffer, 0, bytesRead);
             }
             byte[] archiveBytes = msoutput.ToArray();
             /////////////////////
@@ -52,9 +52,9 @@ namespace odct.Counters
         {
             // determine version of filer
             NaServer s = zc.GetServer();
-            NaElement results = new NaElement("system-get-version");
-            NaElement res = s.InvokeElem(results);
-            string version = res.GetChildContent("version");
+            NaElement versionRequest = new NaElement("system-get-version");
+            NaElement versionResponse = s.InvokeElem(versionRequest);
+            string version = versionResponse.GetChildContent("version");
             // Regex search for major.minor
             string pattern = @"\d\.\d\.\d";
             // Takes the first digit.digit.digit in the version text, for example "8.1.2" from a

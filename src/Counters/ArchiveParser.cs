@@ -9,7 +9,7 @@ using System.Xml.XPath;
 // ArchiveParser is an abstract class - an attempt to vaguely have some idea of what it will look like
 // ArchiveParserFactory is a simple factory that will build an ArchiveParser class from an archive file input.
 // ArchiveParser_7_3 is a class that will transform a 7.3 archive file into CSV files.
-// ArchiveParser_82 is a class that will transform a 8.2 archive file into CSV files.
+// ArchiveParser_8_2 is a class that will transform a 8.2 archive file into CSV files.
 
 namespace odct.Counters
 {
@@ -67,8 +67,8 @@ namespace odct.Counters
             messenger.sendDebug(String.Format("<{0}> ArchiveParser constructor now reading: {1}", SystemSerialNo, source.Filename));
 
 			allBytes = source.ReadAsBytes();
-			// xmlEnd is the index of the '<' in "</archive>". Slices taking xmlEnd+1 bytes
-			// therefore stop before the closing tag text.
+			// xmlEnd is the index of the '>' of "</archive>". Slices taking xmlEnd+1 bytes
+			// therefore end with the closing tag.
 			xmlEnd = findXmlEnd();
 
             messenger.sendDebug(String.Format("<{0}> ArchiveParser constructor now creating counterDefinitions.", SystemSerialNo));
@@ -256,8 +256,8 @@ namespace odct.Counters
 				writeXmlMetadataToPayload();
 			}
 
-			// Records start two bytes past the '<' of "</archive>". This assumes the binary area
-			// starts at that fixed offset.
+			// Records start two bytes past the '>' of "</archive>", after one newline. This assumes
+			// the binary area starts at that fixed offset.
 			int thisRecordStart = xmlEnd + 2;
 
 			// The output files and headers must exist before any writeDataRow call, because rows
@@ -441,16 +441,16 @@ namespace odct.Counters
 			
 			// The item count is the total size divided by the element size. For example, size 80
 			// with cTypeSize 8 gives 10 items.
-			int noOfHistogramItems = counterDef.size / (int)counterDef.cTypeSize;
+			int noOfHistogramItems = counterDef.size / counterDef.cTypeSize;
 
 			// Account for the instances that aren't relevant and/or where type is <= 37 
 			if (valuesAreRequested && (instanceFlag.flagValue & counterDef.flag) > 0)
 			{
 				for (int j = 0; j < noOfHistogramItems; j++)
 				{
-					ci = new CounterInstance(ref bytes, counterDef.ctype, vaBase, (int)counterDef.cTypeSize);
+					ci = new CounterInstance(ref bytes, counterDef.ctype, vaBase, counterDef.cTypeSize);
 					listOfCounterValues.Add(ci.CounterAsString);
-					vaBase += (int)counterDef.cTypeSize;
+					vaBase += counterDef.cTypeSize;
 				}
 			}
 			else

@@ -58,9 +58,9 @@ namespace odct.Counters
                     writer[ih.oid].Write(",{0}", i);
                     // The 96 name bytes are consumed before the counters, so the offset must
                     // advance before getCounterValues.
-                    string nodeName = CounterInstance.nullTerminatedBytesAsString(allBytes.getSubArray(vaBase, 96));
+                    string instanceName = CounterInstance.nullTerminatedBytesAsString(allBytes.getSubArray(vaBase, 96));
                     vaBase += 96;
-                    writer[ih.oid].Write(",{0}", nodeName);
+                    writer[ih.oid].Write(",{0}", instanceName);
 
                     List<string> listOfCounterValues = getCounterValues(ref allBytes, counterDefinitionListByOid[ih.oid], ih.instanceFlag, ref vaBase, thisRecordStart);
                     writer[ih.oid].Write(",{0}", ArchiveParser.getStringListAsCsv(listOfCounterValues));

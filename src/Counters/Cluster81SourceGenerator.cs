@@ -23,8 +23,7 @@ namespace odct.Counters
 
             foreach (string s in filenames)
             {
-                Cluster81ArchiveFileSource c81afs = new Cluster81ArchiveFileSource(clusterNode, s);
-                sources.Add(c81afs);
+                sources.Add(new Cluster81ArchiveFileSource(clusterNode, s));
             }
         }
 

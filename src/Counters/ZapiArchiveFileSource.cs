@@ -52,10 +52,10 @@ namespace odct.Counters
             {
                 NaServer filerServer = zc.GetServer();
 
-                NaElement results = new NaElement("file-get-file-info");
-                results.AddNewChild("path", filename);
-                NaElement res = filerServer.InvokeElem(results);
-                NaElement fileInfo = res.GetChildByName("file-info");
+                NaElement fileInfoRequest = new NaElement("file-get-file-info");
+                fileInfoRequest.AddNewChild("path", filename);
+                NaElement fileInfoResponse = filerServer.InvokeElem(fileInfoRequest);
+                NaElement fileInfo = fileInfoResponse.GetChildByName("file-info");
                 // If file-size is missing, 0 is used, and no read requests are added.
                 int fileSize = fileInfo.GetChildIntValue("file-size", 0); // changed to get value not entire child.
                 byte[] totalBytes = new byte[fileSize];
@@ -67,7 +67,6 @@ namespace odct.Counters
                 {
                     // Chunks are 1,000,000 bytes. For example, a file of 2,500,000 bytes gives
                     // offsets 0, 1,000,000 and 2,000,000.
-                    int chunk = Math.Min(remainingBytes, 1000000); // limit it to a megabyte. 
                     int offset = fileSize - remainingBytes;
                     xml += "<file-read-file>";
                     // The path is XML-escaped because it is embedded in the request body.
@@ -104,7 +103,7 @@ namespace odct.Counters
                 readerSettings.ProhibitDtd = false;
                 readerSettings.XmlResolver = null;
                 int totalBytesRead = 0;
-                int bi = 0;
+                int writePosition = 0;
                 using (XmlReader reader = XmlReader.Create(respStream, readerSettings))
                 {
                     // attributeCount can't be used for xmlreader. 
@@ -116,15 +115,15 @@ namespace odct.Counters
                     {
                         reader.ReadToDescendant("length"); // go to the length tag
                         // length is the number of decoded bytes in this chunk. It also advances
-                        // the write position bi.
+                        // writePosition.
                         int bytesRead = reader.ReadElementContentAsInt();
                         
                         totalBytesRead += bytesRead;
                         reader.Read();
                         
-                        // Decodes the hex data directly into totalBytes at offset bi.
-                        reader.ReadContentAsBinHex(totalBytes, bi, bytesRead);
-                        bi += bytesRead;
+                        // Decodes the hex data directly into totalBytes at offset writePosition.
+                        reader.ReadContentAsBinHex(totalBytes, writePosition, bytesRead);
+                        writePosition += bytesRead;
                     } while (reader.ReadToFollowing("results"));
                 }
 

@@ -90,25 +90,25 @@ namespace odct.Counters
             }
 
             //Now populate the string array inside this object
-            string[] r = new string[availableFilesList.Count];
+            string[] paths = new string[availableFilesList.Count];
             string archivePath = ArchiveFileSource.GetFilerArchivePathZapi(zapiContext);
             for (int i = 0; i < availableFilesList.Count; i++)
             {
-                r[i] = String.Format("{0}/{1}", archivePath, availableFilesList[i].GetChildContent("name"));
+                paths[i] = String.Format("{0}/{1}", archivePath, availableFilesList[i].GetChildContent("name"));
             }
 
             //Sort them (because ZAPI might return them sorted, but might not, so ensure they are sorted)
-            Array.Sort(r);
+            Array.Sort(paths);
 
             //Apply the file limit and modify the progress bar if required
-            int adjustment = Math.Min(r.Length, OdctSettings.Instance.GetPerformanceFilesCollectionLimit()) - 744;
+            int adjustment = Math.Min(paths.Length, OdctSettings.Instance.GetPerformanceFilesCollectionLimit()) - Collector.ExpectedArchiveFilesPer7ModeFiler;
             if (adjustment != 0)
             {
                 Messenger.updateObject uo = Messenger.ProgressAdjustMaximum(adjustment);
                 zapiContext.messenger.update(uo);
             }
 
-            return r;
+            return paths;
         }
 
         public int Count()
@@ -122,13 +122,12 @@ namespace odct.Counters
         /// </summary>
         public IEnumerable<ArchiveFileSource> GetSources()
         {
-            foreach (string s in filenames)
+            foreach (string filename in filenames)
             {
-                string filename = s;
-                ZapiArchiveFileSource zafs = new ZapiArchiveFileSource(zapiContext);
-                zafs.Filename = filename;
-                zafs.Path = "";
-                yield return zafs;
+                ZapiArchiveFileSource source = new ZapiArchiveFileSource(zapiContext);
+                source.Filename = filename;
+                source.Path = "";
+                yield return source;
             }
         }
     }
