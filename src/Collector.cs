@@ -323,14 +323,14 @@ namespace odct
             {
                 // This copies the bookmark into a per-iteration local, so each thread gets the
                 // config, path and credentials of its own filer.
-                var box = kvp.Value;
+                var bookmark = kvp.Value;
                 EventWaitHandle waiter = new ManualResetEvent(false);
                 runEvents.Add(waiter);
                 Thread thread = new Thread(() =>
                 {
                     // CollectPerformanceCounters catches every exception itself, so control always
                     // reaches waiter.Set and WaitAll below is released even when a filer fails.
-                    CollectPerformanceCounters(box.config, box.filerTargetPath, box.credentials, transportType);
+                    CollectPerformanceCounters(bookmark.config, bookmark.filerTargetPath, bookmark.credentials, transportType);
                     waiter.Set();
                 });
                 thread.IsBackground = true;
@@ -358,7 +358,7 @@ namespace odct
             string alternateZipDestination = Path.Combine(toBeZippedPath, fileName);
 
             // Check if requested output path is currently writable. Writing and deleting a test file.
-            bool logFlag = true;
+            bool requestedPathWritable = true;
             try
             {
                 File.WriteAllText(targetArchiveFilePath, "test");
@@ -367,7 +367,7 @@ namespace odct
             }
             catch (System.Exception e)
             {
-                logFlag = false;
+                requestedPathWritable = false;
                 TempFolder.setFolderLockTrue (toBeZippedPath, "Payload zipped here because requested path was not available.");
                 messenger.sendError(string.Format("WARNING!: Requested Payload destination \"{0}\" is not available.", targetArchiveFilePath));
                 messenger.sendError(string.Format("WARNING!: Error encountered was {0}", e.Message));
@@ -382,7 +382,7 @@ namespace odct
 
             // zip up case output
             Payload.Zip(targetTempPath, alternateZipDestination);
-            if (logFlag)
+            if (requestedPathWritable)
             {
                 // File.Move fails if the destination exists. The probe deleted its test file, so
                 // the path is free unless something recreated it.
@@ -781,8 +781,6 @@ namespace odct
 
         public FilerConfiguration CollectFilerConfiguration(Credentials credentials, string targetTempPath)
         {
-            string hostname = credentials.Server;
-
             messenger.sendInfo("Collector.CollectFilerConfiguration() started.");
             FilerConfiguration config = GetFilerConfig(credentials, targetTempPath);
 
@@ -874,11 +872,11 @@ namespace odct
 
                 foreach (ArchiveFileSource src in gen.GetSources())
                 {
-                    // Only the first archive file passes true, so the file count is added once per
-                    // filer.
-                    bool shouldAddFileCount = (fileCount == 0) ? true : false;
+                    // Only the first archive file passes true, so the archive XML is written to the
+                    // payload once per filer.
+                    bool writeXmlToPayload = fileCount == 0;
                     ArchiveParser ar = new ArchiveParserFactory(config.SystemSerialNumber, messenger, src, targetPath,
-                        Options.getAppCountersRequested(), shouldAddFileCount, false).Build(config.SystemVersion);
+                        Options.getAppCountersRequested(), writeXmlToPayload, false).Build(config.SystemVersion);
                     ar.processRecords();
                     fileCount += 1;
 

@@ -37,22 +37,18 @@ namespace odct
 
         public static bool getBit(this byte inputByte,int bitPosition)
         {
-            bool temp=false;
             // BitArray puts bit 0 as the least significant bit, so position 0 is the value 1.
             BitArray bits = new BitArray(new byte[]{inputByte});
-            temp=bits[bitPosition];
-            return temp;
+            return bits[bitPosition];
         }
 
         public static bool getBit(this long inputLong, int bitPosition)
         {
-            bool temp = false;
             // BitConverter uses machine byte order; on little-endian, position 0 is the lowest bit
             // of the long.
             byte[] bytes = BitConverter.GetBytes(inputLong);
             BitArray bits = new BitArray(bytes);
-            temp = bits[bitPosition];
-            return temp;
+            return bits[bitPosition];
         }
 
         /// <summary>

@@ -209,8 +209,8 @@ namespace odct
             string hostDefinitionsFile = getHostDefinitionsFile(args);
             string outputPath = getOutputPath(args);
 
-            MainWindow algo = new MainWindow(hostDefinitionsFile, outputPath);
-            DialogResult result = algo.ShowDialog();
+            MainWindow window = new MainWindow(hostDefinitionsFile, outputPath);
+            DialogResult result = window.ShowDialog();
             if (result != DialogResult.OK)
             {
                 Environment.Exit(EXIT_CANCELED_UI);
@@ -295,9 +295,6 @@ namespace odct
 
         static ICollection<Credentials> getHostDefinitionsFromFile(String hostDefinitionsFilename)
         {
-            char[] hostSplit = { ';' };
-            string[] delimHost = OdctSettings.Instance.GetValue("ControllerConnection", "Hosts", string.Empty).Split(hostSplit);
-
             List<Credentials> credentials = new List<Credentials>();
             using (StreamReader sr = new StreamReader(hostDefinitionsFilename))
             {

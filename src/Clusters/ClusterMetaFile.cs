@@ -18,14 +18,14 @@ namespace odct.Clusters
 			{
 				// ONTAP 8.1 meta data is inside compressed ccma file.
 				filepath = ccmaFilePath;
-				string tempString = Path.GetTempFileName();
+				string tempPath = Path.GetTempFileName();
 				// GetTempFileName has already created the file, so FileMode.Open succeeds; the
 				// streams are closed and the temp file deleted also when the copy or parse fails.
 				try
 				{
 					using (FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
 					using (GZipStream gzip = new GZipStream(fs, CompressionMode.Decompress))
-					using (FileStream uncompressed = new FileStream(tempString, FileMode.Open, FileAccess.Write))
+					using (FileStream uncompressed = new FileStream(tempPath, FileMode.Open, FileAccess.Write))
 					{
 						byte[] buffer = new byte[4096];
 						int n;
@@ -33,11 +33,11 @@ namespace odct.Clusters
 						      uncompressed.Write(buffer, 0, n);
 						}
 					}
-					metaXml = ArchiveParser.getArchiveXmlAsString (tempString);
+					metaXml = ArchiveParser.getArchiveXmlAsString (tempPath);
 				}
 				finally
 				{
-					File.Delete (tempString);
+					File.Delete (tempPath);
 				}
 			} else 
 			{ // Other versions keep the meta data in a separate .meta file.

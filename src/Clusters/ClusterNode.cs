@@ -89,7 +89,7 @@ namespace odct.Clusters
 
             // Any value other than the exact string "true", including a missing element, counts as
             // unhealthy.
-            this.isNodeHealthy = "true".Equals(node.GetChildContent("is-node-healthy")) ? true : false;
+            this.isNodeHealthy = "true".Equals(node.GetChildContent("is-node-healthy"));
             if (!this.isNodeHealthy)
             {
                 this.collectionFailed = true;
@@ -105,11 +105,11 @@ namespace odct.Clusters
                 {
                     naInput = new NaElement("system-node-get-iter");
                     naInput.AddNewChild("max-records", "999");
-                    NaElement qVal = new NaElement("query");
-                    naInput.AddChildElement(qVal);
-                    NaElement q1 = new NaElement("system-info");
-                    qVal.AddChildElement(q1);
-                    q1.AddNewChild("system-name", this.nodeName);
+                    NaElement query = new NaElement("query");
+                    naInput.AddChildElement(query);
+                    NaElement systemInfo = new NaElement("system-info");
+                    query.AddChildElement(systemInfo);
+                    systemInfo.AddNewChild("system-name", this.nodeName);
                     response = credentials.naServer.InvokeElem(naInput);
 
                     parentNode = response.GetChildByName("attributes-list");
@@ -246,7 +246,7 @@ namespace odct.Clusters
                     // the meta to the payload.
                     odct.Counters.ArchiveParser ap = new odct.Counters.ArchiveParserFactory(
                         this.FilerSerialNumber, this.messenger, source,
-                        this.nodePath, "trt", !this.haveCopiedCcmaMetaToPayload, true).Build("8.1");                    
+                        this.nodePath, OdctSettings.DefaultPredefinedApplication, !this.haveCopiedCcmaMetaToPayload, true).Build("8.1");                    
                     ap.processRecords();
                     filesProcessed++;
                     // Set only after processRecords succeeds, so a failed first source leaves the
@@ -271,12 +271,12 @@ namespace odct.Clusters
             {
                 processingErrorCount++;
                 messenger.sendError(string.Format("ClusterNode {0} parse81ArchiveFiles() encountered Exception.", nodeName));
-                string str = "currentSource is null or empty";
+                string sourceFilename = "currentSource is null or empty";
                 if (currentSource != null && !string.IsNullOrEmpty(currentSource.Filename))
                 {
-                    str = currentSource.Filename;
+                    sourceFilename = currentSource.Filename;
                 }
-                messenger.sendError(string.Format("... on filename: {0}", str));
+                messenger.sendError(string.Format("... on filename: {0}", sourceFilename));
                 messenger.sendError(exception.ToString());
                 // Wrapping in this type lets CollectPerformanceCounters mark the whole
                 // performance collection as failed.

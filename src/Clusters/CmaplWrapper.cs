@@ -14,7 +14,7 @@ namespace odct.Clusters
     {
         private const string cmaplFileName = "cmapl_api.dll";
         private const string iconvFileName = "iconv.dll";
-        private const string lib2xmlFileName = "libxml2.dll";
+        private const string libxml2FileName = "libxml2.dll";
         private const string pocrtFileName = "pocrt.dll";
         private const string zlibFileName = "zlib1.dll";
         
@@ -163,7 +163,7 @@ namespace odct.Clusters
             // The order matters: the libraries the native library depends on are extracted before
             // cmapl_api.dll.
             LoadDllIfNecessary(Properties.Resources.ICONV_DLL, iconvFileName);
-            LoadDllIfNecessary(Properties.Resources.LIBXML2_DLL, lib2xmlFileName);
+            LoadDllIfNecessary(Properties.Resources.LIBXML2_DLL, libxml2FileName);
             LoadDllIfNecessary(Properties.Resources.POCRT_DLL, pocrtFileName);
             LoadDllIfNecessary(Properties.Resources.CMAPL_DLL, cmaplFileName);
 

@@ -222,10 +222,6 @@ namespace odct.FilerConfig
             // an empty string.
             Match m = Regex.Match(systemVersion, @"(\d+\.\d+\.\d+)");
             SystemVersion = m.Groups[0].Value;
-            // The leading major number is extracted here, e.g. "8" from "8.1.4", but it is not
-            // used afterwards.
-            Match m2 = Regex.Match(SystemVersion, @"^\d+");
-            string version = m2.Groups[0].Value;
 
             // determine 7 or cDot
             Is7Mode = Regex.IsMatch(systemVersion, "7-Mode");

@@ -276,8 +276,7 @@ namespace odct.Settings
         /// <returns>true if the partner nodes will be collected, or false otherwise.</returns>
         public bool GetAutoCollectHaPartners()
         {
-            // The literal true matches AutoCollectHaPartnersDefault; the two must be kept in step.
-            bool autoCollectHaPartners = GetBooleanValue(CollectOptionsSection, AutoCollectHaPartners, true);
+            bool autoCollectHaPartners = GetBooleanValue(CollectOptionsSection, AutoCollectHaPartners, AutoCollectHaPartnersDefault);
             return autoCollectHaPartners;
         }
 

@@ -30,9 +30,9 @@ namespace odct.Settings
         public static Double GetElapsedMilliseconds(DateTime dateStart)
         {
             var tsElapsed = DateTime.Now - dateStart;
-            var elapsedSeconds = Math.Floor(tsElapsed.TotalMilliseconds);
+            var elapsedMilliseconds = Math.Floor(tsElapsed.TotalMilliseconds);
 
-            return elapsedSeconds;
+            return elapsedMilliseconds;
         }
 
         /// <summary>

@@ -318,7 +318,7 @@ namespace odct.View
             // at 744. With 3 rows and a configured limit of 1000 the bar expects 3 * 744 = 2232
             // steps; with a limit of 200 it expects 600. It counts this.Credentials, including
             // rows the collection fills in from the global login.
-            int effectiveLimit = Math.Min(counterLimit, 744);
+            int effectiveLimit = Math.Min(counterLimit, Collector.ExpectedArchiveFilesPer7ModeFiler);
             progressBar.InitAndShow(this.Credentials.Count * effectiveLimit, (param) =>
             {
                 messenger.sendWarning("Collection Cancelled");
@@ -342,7 +342,7 @@ namespace odct.View
             CollectorOptions options = new CollectorOptions()
             {
                 AutoCollectHaPartner = AutoFindControllersCheckBox.Checked,
-                AppCountersRequested = "trt"
+                AppCountersRequested = OdctSettings.DefaultPredefinedApplication
             };
             collector = new Collector(collectionMessenger, options);
             collector.Collect(creds, target, temp);
@@ -499,16 +499,16 @@ namespace odct.View
             // The Start button's state is set before the dialog opens. Importing then disables it
             // until the hosts are tested again.
             StartButton.Enabled = IsPayloadOutputFileSpecified && AreAnySpecifiedHostsValid();
-            OpenFileDialog saveFileDialog = new OpenFileDialog();
-            saveFileDialog.Title = "Select host credentials import file.";
-            saveFileDialog.Filter = "Delimited text (*.csv;*.tsv;*.ssv)|*.csv;*.tsv;*.ssv|" +
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Title = "Select host credentials import file.";
+            openFileDialog.Filter = "Delimited text (*.csv;*.tsv;*.ssv)|*.csv;*.tsv;*.ssv|" +
                 "All files (*.*)|*.*";
-            saveFileDialog.CheckFileExists = true;
-            saveFileDialog.CheckPathExists = true;
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.CheckPathExists = true;
 
-            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                Stream filestream = saveFileDialog.OpenFile();
+                Stream filestream = openFileDialog.OpenFile();
                 ImportHostsFromDelimitedTextFile(filestream);
             }
         }
